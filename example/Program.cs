@@ -65,6 +65,11 @@ namespace MagicArrows.Example
             foreach (MissionBehaviour behaviour in mission.MissionBehaviours) behaviour.OnMissileCollisionReaction(reaction, shooter, target, 0);
         }
 
+        public static void EndMission(Mission mission)
+        {
+            foreach (MissionBehaviour behaviour in mission.MissionBehaviours) behaviour.OnRemoveBehaviour();
+        }
+
         public static void Main()
         {
             MBSubModuleBase module = LoadModule();
@@ -78,7 +83,7 @@ namespace MagicArrows.Example
                 Console.WriteLine("Agent {0} at ({1}, {2}): health {3}, particles: {4}", agent.Index, agent.Position.x, agent.Position.y, agent.Health,
                     string.Join(", ", agent.AgentVisuals.GetSkeleton().Particles.Select(p => p.Name + " on bone " + p.BoneIndex)));
             }
-            foreach (MissionBehaviour behaviour in mission.MissionBehaviours) behaviour.OnRemoveBehaviour();
+            EndMission(mission);
         }
     }
 }

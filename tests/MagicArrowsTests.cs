@@ -142,7 +142,7 @@ namespace MagicArrows.Tests
         {
             Directory.Delete(ModuleDir + "Log", true);
             Mission mission = ArmedBattle();
-            foreach (MissionBehaviour behaviour in mission.MissionBehaviours) behaviour.OnRemoveBehaviour();
+            Program.EndMission(mission);
 
             Assert.Matches(@"\[[^\]]+ ON OnRemoveBehaviour\] : -- Mission ended --\r?\n$", Log());
         }
