@@ -42,20 +42,38 @@ namespace MagicArrows.Tests
             Assert.Equal(new[] { "Noble Bow", "Bodkin Arrows" }, _module.config.Weapons.Select(w => w.BowArrows));
         }
 
-        [Fact]
-        public void UnreadableConfigIsLoggedAsGeneralOpeningError()
+        private static SubModule LoadWithConfig(string text)
         {
             string config = File.ReadAllText(ModuleDir + "config.xml");
             try
             {
-                File.WriteAllText(ModuleDir + "config.xml", "<ConfigParam>");
-                Program.LoadModule();
+                File.WriteAllText(ModuleDir + "config.xml", text);
+                return (SubModule)Program.LoadModule();
             }
             finally
             {
                 File.WriteAllText(ModuleDir + "config.xml", config);
             }
+        }
+
+        [Fact]
+        public void UnreadableConfigIsLoggedAsGeneralOpeningError()
+        {
+            LoadWithConfig("<ConfigParam>");
             Assert.Contains(" ON General opening error] : ", Log());
+        }
+
+        [Theory]
+        [InlineData("<ConfigParam>")]
+        [InlineData("<ConfigParam />")]
+        public void MissionStartsWithNoMagicWhenTheConfigListsNoWeapons(string text)
+        {
+            Mission mission = Program.StartBattle(LoadWithConfig(text), Mission.MissionTeamAITypeEnum.FieldBattle);
+            Program.Tick(mission);
+            Program.Wield(Program.NobleBow);
+
+            Assert.DoesNotContain("Weapon added", _shown.ToString());
+            Assert.DoesNotContain("Magic Bow Activated", _shown.ToString());
         }
 
         [Fact]

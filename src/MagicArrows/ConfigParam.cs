@@ -12,7 +12,7 @@ namespace MagicArrows
         public bool Effect { get; set; }
 
         [XmlArray("Weapons")]
-        public Weapon[] Weapons;
+        public Weapon[] Weapons = new Weapon[0];
     }
 
     public class Weapon

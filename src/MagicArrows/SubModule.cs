@@ -34,6 +34,7 @@ namespace MagicArrows
             catch (Exception ex)
             {
                 LogHelper.WriteToFile(ex.Message, "General opening error", "*");
+                config = new ConfigParam();
             }
             
         }
