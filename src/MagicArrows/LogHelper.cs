@@ -8,16 +8,16 @@ namespace MagicArrows
        private static string thePath = "*";
 
 
-        public static void WriteToFile(string errorMessage, string className, string optioPath = "*")
+        public static void WriteToFile(string message, string where, string path = "*")
         {
             DateTime now = DateTime.Now;
-            string ffDate = string.Format("{0:yyyy-MM-dd}", now);
-            string ffName = (string.Format("MW_{0}.log", ffDate));
-            ffName = ffName.Replace("/", "-");
+            string fileDate = string.Format("{0:yyyy-MM-dd}", now);
+            string fileName = string.Format("MW_{0}.log", fileDate);
+            fileName = fileName.Replace("/", "-");
 
-            if (thePath == "*") thePath = optioPath;
+            if (thePath == "*") thePath = path;
 
-            var ffPath = string.Format("{0}{1}", thePath, ffName);
+            var filePath = string.Format("{0}{1}", thePath, fileName);
 
             if (!Directory.Exists(thePath))
             {
@@ -26,16 +26,16 @@ namespace MagicArrows
 
             }
 
-            if (!File.Exists(ffPath))
+            if (!File.Exists(filePath))
             {
-                FileStream myfile = File.Create(ffPath);
+                FileStream myfile = File.Create(filePath);
                 myfile.Close();
 
             }
 
-            using (StreamWriter w = new StreamWriter(ffPath, true))
+            using (StreamWriter w = new StreamWriter(filePath, true))
             {
-                w.WriteLine(string.Format("[{0} ON {1}] : {2}", DateTime.Now, className, errorMessage));
+                w.WriteLine(string.Format("[{0} ON {1}] : {2}", DateTime.Now, where, message));
             }
         }
     }
