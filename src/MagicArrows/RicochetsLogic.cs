@@ -18,11 +18,11 @@ namespace MagicArrows
         private bool _initialized = false;
         private Dictionary<Mission.Missile, ParticleSystem> _missileParticles = new Dictionary<Mission.Missile, ParticleSystem>();
 
-        private bool _MagicArrowdEnabled = false;
+        private bool _magicArrowEnabled = false;
 
-        public RicochetsLogic(ConfigParam skills)
+        public RicochetsLogic(ConfigParam config)
         {
-            this.config = skills;
+            this.config = config;
         }
 
 
@@ -65,16 +65,16 @@ namespace MagicArrows
             // get current weapon
              if (!Agent.Main.WieldedWeapon.IsEmpty)
              {
-                  // get ammoname
-                  string ammo = Agent.Main.WieldedWeapon.GetModifiedItemName().ToString();
-                  int idx = CheckWieldedWeapon( ammo);
+                  // get weapon name
+                  string weaponName = Agent.Main.WieldedWeapon.GetModifiedItemName().ToString();
+                  int idx = CheckWieldedWeapon(weaponName);
                   if (idx > -1) 
                   {
                     InformationManager.DisplayMessage(new InformationMessage(string.Format("Magic Bow Activated - Mission :  {0}", Mission.Current.MissionTeamAIType)));
-                    _MagicArrowdEnabled = true;
+                    _magicArrowEnabled = true;
                   }
                   else
-                  _MagicArrowdEnabled = false;
+                  _magicArrowEnabled = false;
              }
         }
 
@@ -115,7 +115,7 @@ namespace MagicArrows
                 // check player as attacker and active bow
                 if (attackerAgent == Agent.Main)
                 {
-                    if (_MagicArrowdEnabled)
+                    if (_magicArrowEnabled)
                     {
                         // check something was hitted
                         if (collisionReaction != Mission.MissileCollisionReaction.Invalid && attachedAgent != null)
@@ -130,12 +130,12 @@ namespace MagicArrows
                                     break;
                                 }
                                
-                                    Blow blow2 = this.CreateBlow(attackerAgent, 25f);
+                                    Blow blow = this.CreateBlow(attackerAgent, 25f);
 
-                                    enemy.RegisterBlow(blow2);
+                                    enemy.RegisterBlow(blow);
                                 
                                     Skeleton skeleton = enemy.AgentVisuals.GetSkeleton();
-                                    if (!(skeleton == null) && config.Effect)
+                                    if (skeleton != null && config.Effect)
                                     {
 
                                         MatrixFrame local = new MatrixFrame
@@ -144,7 +144,7 @@ namespace MagicArrows
                                             origin = new Vec3(0.0f, 0.0f, 0.0f, -1f)
                                         };
 
-                                        ParticleSystem tmp = ParticleSystem.CreateParticleSystemAttachedToBone("invoker", skeleton, Game.Current.HumanMonster.ThoraxLookDirectionBoneIndex, ref local);
+                                        ParticleSystem.CreateParticleSystemAttachedToBone("invoker", skeleton, Game.Current.HumanMonster.ThoraxLookDirectionBoneIndex, ref local);
                                     
                                 }
                                 
@@ -182,7 +182,7 @@ namespace MagicArrows
                 Direction = attacker.LookDirection,
                 BaseMagnitude = 1f,
                 MovementSpeedDamageModifier = 1f,
-                InflictedDamage = (int)(damage),
+                InflictedDamage = (int)damage,
                 SelfInflictedDamage = 0,
                 AbsorbedByArmor = 0.0f,
                 DamageCalculated = true
