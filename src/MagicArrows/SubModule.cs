@@ -67,18 +67,18 @@ namespace MagicArrows
 
         }
 
-        private void CheckbattleEquip(BowsPiece b)
+        private void CheckBattleEquip(BowsPiece b)
         {
             // check Battle Equipment
             Equipment battleEquipment = Hero.MainHero.BattleEquipment;
 
             for (int j = 0; j < 5; j++)
             {
-                EquipmentElement wieldedItem = battleEquipment.GetEquipmentFromSlot((EquipmentIndex)j);
+                EquipmentElement equippedItem = battleEquipment.GetEquipmentFromSlot((EquipmentIndex)j);
 
-                if (!wieldedItem.IsEmpty)
+                if (!equippedItem.IsEmpty)
                 {
-                    if (wieldedItem.Item.Name.ToString() == b.BowArrows)
+                    if (equippedItem.Item.Name.ToString() == b.BowArrows)
                     {
                         if (config.DebugOutput) LogHelper.WriteToFile("Found : " + b.BowArrows, "Battle equipment", "*"); 
 
@@ -132,7 +132,7 @@ namespace MagicArrows
             
             try
             {
-                activePieces.ProcessBowsPieces(CheckbattleEquip);                   // verify player battle equipment
+                activePieces.ProcessBowsPieces(CheckBattleEquip);                   // verify player battle equipment
                 activePieces.ProcessBowsPieces(CheckRosterEquip);                   // verify player items
                 activePieces.ProcessBowsPieces(AddWeapons);                         // adding weapons from all items set
             }
